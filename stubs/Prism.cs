@@ -46,11 +46,9 @@ namespace Prism.Commands
 
         event EventHandler ICommand.CanExecuteChanged { add { } remove { } }
 
-        public bool CanExecute(T parameter) => true;
-
         public void Execute(T parameter) => _execute(parameter);
 
-        bool ICommand.CanExecute(object parameter) => CanExecute((T)parameter);
+        bool ICommand.CanExecute(object parameter) => true;
 
         void ICommand.Execute(object parameter) => Execute((T)parameter);
     }
