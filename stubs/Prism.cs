@@ -21,7 +21,12 @@ namespace Prism.Commands
             _canExecute = canExecute;
         }
 
-        event EventHandler ICommand.CanExecuteChanged { add { } remove { } }
+        public event EventHandler CanExecuteChanged;
+
+        /// <summary>
+        /// Tells the command's users, such as bound key bindings and buttons, to ask CanExecute again.
+        /// </summary>
+        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         public bool CanExecute() => _canExecute?.Invoke() ?? true;
 

@@ -114,13 +114,22 @@ namespace Sydalin.DAM.Search.Tests
         }
 
         [Fact]
-        public void Navigate_CannotExecuteWithoutResults()
+        public void Navigate_CanExecuteOnlyWithResults_AndTellsWhenResultsArrive()
         {
             var viewModel = CreateViewModel();
             viewModel.Query = "kiwi";
 
             Assert.False(viewModel.NavigateToNextSearchResultCommand.CanExecute());
             Assert.False(viewModel.NavigateToPreviousSearchResultCommand.CanExecute());
+
+            var raised = new List<object>();
+            viewModel.NavigateToNextSearchResultCommand.CanExecuteChanged += (sender, _) => raised.Add(sender);
+            viewModel.NavigateToPreviousSearchResultCommand.CanExecuteChanged += (sender, _) => raised.Add(sender);
+            viewModel.Query = "ap";
+
+            Assert.Contains(viewModel.NavigateToNextSearchResultCommand, raised);
+            Assert.Contains(viewModel.NavigateToPreviousSearchResultCommand, raised);
+            Assert.True(viewModel.NavigateToNextSearchResultCommand.CanExecute());
         }
 
         [Fact]

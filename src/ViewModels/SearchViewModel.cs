@@ -349,7 +349,8 @@ namespace Sydalin.DAM.Search.ViewModels
 
         /// <summary>
         /// Recomputes the panel state from Query. While the query is empty, Results is overwritten
-        /// with the recent picks, and the results area is shown only when Results has items.
+        /// with the recent picks, and the results area is shown only when Results has items. Next and
+        /// previous are told to ask CanExecute again, as Results changes in place.
         /// </summary>
         private void UpdateUIProperties()
         {
@@ -361,6 +362,8 @@ namespace Sydalin.DAM.Search.ViewModels
             }
 
             IsResultsVisible = Results.HasItems();
+            NavigateToNextSearchResultCommand.RaiseCanExecuteChanged();
+            NavigateToPreviousSearchResultCommand.RaiseCanExecuteChanged();
         }
         #endregion
     }
