@@ -335,8 +335,8 @@ namespace Sydalin.DAM.Search.ViewModels
 
             if (existingDataModel is not null)
             {
-                var indexOf = _recentSearchDataModels.IndexOf(existingDataModel);
-                _recentSearchDataModels.Move(indexOf, 0);
+                var existingIndex = _recentSearchDataModels.IndexOf(existingDataModel);
+                _recentSearchDataModels.Move(existingIndex, 0);
             }
             else
             {
